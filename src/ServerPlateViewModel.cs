@@ -60,7 +60,7 @@ namespace launcher.MVVM.ViewModel
                     {
                         try
                         {
-                            var resp = await client.GetAsync(string.Format("https://node7.serverpanel.example/api/get.php?ip={0}&port={1}", ip, port));
+                            var resp = await client.GetAsync(string.Format("{0}/api/get.php?ip={1}&port={2}", GameSettingsModel.getGameSettings().MonitorURL, ip, port));
 
                             var resp2 = await resp.Content.ReadAsStringAsync();
                             if (resp2.Contains("error"))

@@ -71,7 +71,7 @@ namespace launcher.MVVM.ViewModel
         {
              try
             {
-                string ApiURL = "https://game.serverpanel.example/main/get/launcher/" + getLauncherID();
+                string ApiURL = gameSettingsModel.ApiURL + "/main/get/launcher/" + getLauncherID();
                 HttpClient client = new HttpClient();
                  string resp2 = await (await client.PostAsync(new Uri(ApiURL), null)).Content.ReadAsStringAsync();
                     launcherModel = JsonConvert.DeserializeObject<LauncherModel>(resp2);

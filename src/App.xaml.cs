@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace launcher
+{
+    partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace launcher.MVVM.View
+{
+    partial class UpdaterView : UserControl
+    {
+        public UpdaterView()
+        {
+            InitializeComponent();
+        }
+    }
+}
