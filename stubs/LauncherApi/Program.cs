@@ -59,9 +59,9 @@ namespace LauncherApi
                     : new JObject { ["status"] = "online", ["success"] = server }.ToString();
                 send(response, 200, Encoding.UTF8.GetBytes(answer));
             }
-            else if (request.HttpMethod == "GET" && path.StartsWith("/files/") && File.Exists(Path.Combine(root, "files", path.Substring(7))))
+            else if (request.HttpMethod == "GET" && path.StartsWith("/files/") && File.Exists(root + path.Substring(1)))
             {
-                send(response, 200, File.ReadAllBytes(Path.Combine(root, "files", path.Substring(7))));
+                send(response, 200, File.ReadAllBytes(root + path.Substring(1)));
             }
             else
             {
