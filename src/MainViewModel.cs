@@ -423,7 +423,7 @@ namespace launcher.MVVM.ViewModel
                 }
                 else if (_launcherModel.launcher_ips.Length == 2)
                 {
-                    ServerID = 1;
+                    ServerID = Math.Min(_gameSettingsModel.ServerID, 1);
                 }
                 else if (_launcherModel.launcher_ips.Length == 1)
                 {
@@ -475,7 +475,15 @@ namespace launcher.MVVM.ViewModel
                                 }
                                 else
                                 {
-                                    await IsFilesValid();
+                                    try
+                                    {
+                                        await IsFilesValid();
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        showError(ErrorCodes.E_GAME_FILES + ex.Message);
+                                        AppStatus = E_ApplicationStatus.eGameHashError;
+                                    }
                                     startGame((E_GameType)_launcherModel.launcher_game);
                                 }
                             });
@@ -493,7 +501,8 @@ namespace launcher.MVVM.ViewModel
                     addEffect(MainWindow.Instance);
                     c.ShowDialog();
                     clearEffect(MainWindow.Instance);
-                    if (AppStatus != E_ApplicationStatus.eGameDownloading)
+                    if (AppStatus != E_ApplicationStatus.eGameDownloading && AppStatus != E_ApplicationStatus.eGameHashChecking
+                        && AppStatus != E_ApplicationStatus.eGameUnzipping && AppStatus != E_ApplicationStatus.eByPassUnzipping)
                     {
                         AppStatus = initGameSettings();
                     }
@@ -570,67 +579,77 @@ namespace launcher.MVVM.ViewModel
             DownloaderNew downloader = new DownloaderNew();
             downloader.ProgressChanged += D_ProgressChanged;
             Logger.WriteLog("Установка игры завершена", "game_installing");
-            if (_launcherModel.launcher_download_type == 0)
+            try
             {
-                FilesValidator newValidator = new FilesValidator();
-                Dictionary<string, string> fah = newValidator.GetFilesDictionary(_launcherModel.launcher_game_hashurl);
-                if (_launcherModel.launcher_game_protect == true)
+                if (_launcherModel.launcher_download_type == 0)
                 {
-                    AppStatus = E_ApplicationStatus.eGameHashChecking;
-                    string result = "";
-                    await Task.Run(async () => {
-                        result = newValidator.CheckModificatedFiles(fah);
-                    });
-                    AppStatus = E_ApplicationStatus.eGameDownloading;
-                    await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath, result.Split('\n'));
+                    FilesValidator newValidator = new FilesValidator();
+                    Dictionary<string, string> fah = newValidator.GetFilesDictionary(_launcherModel.launcher_game_hashurl);
+                    if (_launcherModel.launcher_game_protect == true)
+                    {
+                        AppStatus = E_ApplicationStatus.eGameHashChecking;
+                        string result = "";
+                        await Task.Run(async () => {
+                            result = newValidator.CheckModificatedFiles(fah);
+                        });
+                        AppStatus = E_ApplicationStatus.eGameDownloading;
+                        await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath, result.Split('\n'));
+                    }
+
+
+
+                    else
+                    {
+                        AppStatus = E_ApplicationStatus.eGameDownloading;
+                        await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath, fah);
+                    }
+                    DownloadingFileName = "Процесс окончен";
+                    AppStatus = E_ApplicationStatus.eGameReadyToPlay;
+
+                    _gameSettingsModel.IsGameDownloaded = true;
+                    GameSettingsModel.saveGameSettings(_gameSettingsModel);
+                    AppStatus = E_ApplicationStatus.eGameReadyToPlay;
+
                 }
-
-
-
                 else
                 {
                     AppStatus = E_ApplicationStatus.eGameDownloading;
-                    await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath, fah);
-                }
-                DownloadingFileName = "Процесс окончен";
-                AppStatus = E_ApplicationStatus.eGameReadyToPlay;
+                    await downloader.DownloadZipFileAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath);
+                    AppStatus = E_ApplicationStatus.eGameUnzipping;
 
-                _gameSettingsModel.IsGameDownloaded = true;
-                GameSettingsModel.saveGameSettings(_gameSettingsModel);
-                AppStatus = E_ApplicationStatus.eGameReadyToPlay;
-
-            }
-            else
-            {
-                await downloader.DownloadZipFileAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath);
-                AppStatus = E_ApplicationStatus.eGameUnzipping;
-
-                try
-                {
-                    Task.Run(async () =>
+                    try
                     {
-                        Logger.WriteLog("Загрузка игры завершена, начинаем распаковку", "download_completed");
-                        await unzipGameFiles("game.zip");
-                        File.Delete(_gameSettingsModel.GamePath + "/game.zip");
-                        _gameSettingsModel.IsGameDownloaded = true;
-                        GameSettingsModel.saveGameSettings(_gameSettingsModel);
-                        if (_launcherModel.launcher_game == 3 || _launcherModel.launcher_game == 4)
+                        await Task.Run(async () =>
                         {
-                            Logger.WriteLog("Проверка типа игры(rmr||az)", "game_type_checking");
-                            AppStatus = E_ApplicationStatus.eGameReadyToPlay;
+                            Logger.WriteLog("Загрузка игры завершена, начинаем распаковку", "download_completed");
+                            await unzipGameFiles("game.zip");
+                            File.Delete(_gameSettingsModel.GamePath + "/game.zip");
+                            _gameSettingsModel.IsGameDownloaded = true;
+                            GameSettingsModel.saveGameSettings(_gameSettingsModel);
+                            if (_launcherModel.launcher_game == 3 || _launcherModel.launcher_game == 4)
+                            {
+                                Logger.WriteLog("Проверка типа игры(rmr||az)", "game_type_checking");
+                                AppStatus = E_ApplicationStatus.eGameReadyToPlay;
 
-                        }
-                        else
-                        {
-                            AppStatus = E_ApplicationStatus.eGameReadyToPlay;
-                        }
+                            }
+                            else
+                            {
+                                AppStatus = E_ApplicationStatus.eGameReadyToPlay;
+                            }
 
-                    });
+                        });
+                    }
+                    catch
+                    {
+                        showError(ErrorCodes.E_GAME_ARCHIVE);
+                        AppStatus = E_ApplicationStatus.eGameNotFoundError;
+                    }
                 }
-                catch
-                {
-                    showError(ErrorCodes.E_GAME_ARCHIVE);
-                }
+            }
+            catch (Exception ex)
+            {
+                showError(ErrorCodes.E_GAME_FILES + ex.Message);
+                AppStatus = E_ApplicationStatus.eGameNotFoundError;
             }
         }
 
@@ -710,13 +729,22 @@ namespace launcher.MVVM.ViewModel
                     Logger.WriteLog("Стартовала распаковка файлов", "unzipGameFiles");
                     using (ZipArchive archive = ZipFile.OpenRead(_gameSettingsModel.GamePath + "/" + filename))
                     {
-                        archive.ExtractToDirectory(_gameSettingsModel.GamePath);
+                        string root = Path.GetFullPath(_gameSettingsModel.GamePath + "/");
+                        foreach (ZipArchiveEntry entry in archive.Entries)
+                        {
+                            string target = Path.GetFullPath(root + entry.FullName);
+                            if (!target.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                                throw new IOException(entry.FullName);
+                            Directory.CreateDirectory(Path.GetDirectoryName(target));
+                            if (entry.Name != "")
+                                entry.ExtractToFile(target, true);
+                        }
                     }
                 });
             }
             catch (Exception ex)
             {
-                if (!File.Exists("game.zip") || !File.Exists("bypass.zip"))
+                if (!File.Exists(_gameSettingsModel.GamePath + "/" + filename))
                 {
                     showError(ErrorCodes.E_GAME_FILES + ex.Message);
                 }
@@ -725,6 +753,7 @@ namespace launcher.MVVM.ViewModel
                     showError(ErrorCodes.E_UNZIP_CRASH);
                 }
                 Logger.WriteLog("Ошибка распаковки", "files_unzip");
+                throw;
             }
 
         }
@@ -848,13 +877,20 @@ namespace launcher.MVVM.ViewModel
             DownloadingProgressValue = e.ProgressPercentage;
             DownloadingFileSize = $"{e.BytesReceived / 1024 / 1024} Мб из {e.TotalBytesToReceive / 1024 / 1024} Мб";
         }
-        private void Bypass_DownloadCompleted(object sender, AsyncCompletedEventArgs e)
+        private async void Bypass_DownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
+            if (e.Error != null || e.Cancelled)
+            {
+                AppStatus = E_ApplicationStatus.eGameBypassFilesError;
+                showError(ErrorCodes.E_GAME_FILES + "bypass.zip");
+                return;
+            }
             DownloadingFileName = "Файл: bypass.zip скачан";
             AppStatus = E_ApplicationStatus.eByPassUnzipping;
             try
             {
-                Task.Run(async () =>
+                await Task.Run(async () =>
                 {
                     Logger.WriteLog("Распаковка bypass", "bypass_unzip");
                     await unzipGameFiles("bypass.zip");
@@ -870,6 +906,7 @@ namespace launcher.MVVM.ViewModel
             catch
             {
                 showError(ErrorCodes.E_BYPASS_UNZIP);
+                AppStatus = E_ApplicationStatus.eGameBypassFilesError;
                 Logger.WriteLog($"[Error]:{ErrorCodes.E_BYPASS_UNZIP}", "bypass_unzip");
             }
         }
@@ -1148,6 +1185,7 @@ namespace launcher.MVVM.ViewModel
                     catch
                     {
                         showError(ErrorCodes.E_GAME_ARCHIVE);
+                        AppStatus = E_ApplicationStatus.eGameHashError;
                     }
                 }
                 return AppStatus == E_ApplicationStatus.eGameReadyToPlay;

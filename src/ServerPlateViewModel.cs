@@ -69,7 +69,7 @@ namespace launcher.MVVM.ViewModel
 
                             this.ServerName = numbersToString[this.ServerID];
                             this.ServerHostname = m.success.hostname;
-                            if (this.ServerName.Length > 13)
+                            if (this.ServerHostname.Length > 13)
                                 this.HostnameCharsCount = -150;
                             else
                                 this.HostnameCharsCount = 0;

@@ -55,7 +55,7 @@ namespace launcher.MVVM.ViewModel
             if (LauncherModel.LauncherModelSelf.launcher_game == 3)
                 IsENBVisible = Visibility.Visible;
 
-            if (!Directory.Exists(SelectedPath + "/shaders/"))
+            if (SelectedPath != "" && !Directory.Exists(SelectedPath + "/shaders/"))
                 Directory.CreateDirectory(SelectedPath + "/shaders/");
             if (File.Exists(SelectedPath + "/shaders/enable"))
                 IsEnbEnabled = true;
@@ -83,7 +83,8 @@ namespace launcher.MVVM.ViewModel
             {
                 using (var dialog = new System.Windows.Forms.FolderBrowserDialog())
                 {
-                    dialog.ShowDialog();
+                    if (dialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                        return;
                     this.SelectedPath = dialog.SelectedPath;
                     _gameSettingsModel.GamePath = this.SelectedPath;
                 }
@@ -106,8 +107,8 @@ namespace launcher.MVVM.ViewModel
                         new CustomErrorsWindow("#776 Ошибка удаления.\nСвяжитесь с администрацией.") { Owner = MainWindow.Instance }.ShowDialog();
                         return;
                     }
-                    MainViewModel.Instance.installGameAsync();
                     MainViewModel.Instance.AppStatus = Core.Enums.E_ApplicationStatus.eGameDownloading;
+                    MainViewModel.Instance.installGameAsync();
                     SettingsWindowView.Instance.Close();
                 }
             });
@@ -128,8 +129,8 @@ namespace launcher.MVVM.ViewModel
                     return;
                 }
 
-                MainViewModel.Instance.installGameAsync();
                 MainViewModel.Instance.AppStatus = Core.Enums.E_ApplicationStatus.eGameDownloading;
+                MainViewModel.Instance.installGameAsync();
                 SettingsWindowView.Instance.Close();
             });
 
@@ -150,6 +151,11 @@ namespace launcher.MVVM.ViewModel
         }
         private void Update_DownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
+                if (e.Error != null || e.Cancelled)
+                {
+                    new CustomErrorsWindow(Core.Enums.ErrorCodes.E_LAUNCHER_API) { Owner = MainWindow.Instance }.ShowDialog();
+                    return;
+                }
                 File.Move(AppDomain.CurrentDomain.BaseDirectory + "/" + _launcherModel.launcher_name_exe + ".exe", AppDomain.CurrentDomain.BaseDirectory + "/launcher.exe.old");
                 File.Move(AppDomain.CurrentDomain.BaseDirectory + "/launcher.tmp", AppDomain.CurrentDomain.BaseDirectory + _launcherModel.launcher_name_exe + ".exe");
                 System.Diagnostics.Process.Start(AppDomain.CurrentDomain.BaseDirectory + _launcherModel.launcher_name_exe + ".exe");

@@ -51,7 +51,8 @@ namespace launcher.MVVM.ViewModel
         private async void setView()
         {
             await getLauncherInformation();
-            checkVersion();
+            if (launcherModel != null)
+                checkVersion();
         }
         private string getLauncherID()
         {
@@ -134,7 +135,13 @@ namespace launcher.MVVM.ViewModel
         }
         private void Update_DownloadCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            File.Move(System.Windows.Application.ResourceAssembly.Location, "launcher.exe.old");
+            if (e.Error != null || e.Cancelled)
+            {
+                showError(ErrorCodes.E_LAUNCHER_API);
+                (Application.Current as App).Shutdown();
+                return;
+            }
+            File.Move(System.Windows.Application.ResourceAssembly.Location, AppDomain.CurrentDomain.BaseDirectory + "/launcher.exe.old");
             try
             {
                 File.Move(AppDomain.CurrentDomain.BaseDirectory + "/launcher.tmp", AppDomain.CurrentDomain.BaseDirectory + launcherModel.launcher_name_exe + ".exe");
@@ -143,6 +150,9 @@ namespace launcher.MVVM.ViewModel
             {
                 showError("#13 (move exe)");
                 Logger.WriteLog("Ошибка при обновлении, код #13", "update_error");
+                File.Move(AppDomain.CurrentDomain.BaseDirectory + "/launcher.exe.old", System.Windows.Application.ResourceAssembly.Location);
+                (Application.Current as App).Shutdown();
+                return;
             }
             gameSettingsModel.LauncherVersion = launcherModel.launcher_version;
             GameSettingsModel.saveGameSettings(gameSettingsModel);
