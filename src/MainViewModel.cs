@@ -497,7 +497,7 @@ namespace launcher.MVVM.ViewModel
                 SettingsButtonCommand = new RelayCommand((o) =>
                 {
                     SettingsWindowView c = new SettingsWindowView();
-                    c.Owner = (MainWindow)MainWindow.Instance;
+                    c.Owner = MainWindow.Instance;
                     addEffect(MainWindow.Instance);
                     c.ShowDialog();
                     clearEffect(MainWindow.Instance);
@@ -916,7 +916,7 @@ namespace launcher.MVVM.ViewModel
             Application.Current.Dispatcher.Invoke(() =>
             {
                 CustomErrorsWindow custom = new CustomErrorsWindow(error);
-                custom.Owner = (MainWindow)MainWindow.Instance;
+                custom.Owner = MainWindow.Instance;
                 custom.ShowDialog();
             });
         }
@@ -1037,7 +1037,7 @@ namespace launcher.MVVM.ViewModel
                         try
                         {
                             Registry.SetValue(@"HKEY_CURRENT_USER\Software\SAMP", "gta_sa_exe", _gameSettingsModel.GamePath + "\\starter.exe");
-                            System.Diagnostics.Process.Start(_gameSettingsModel.GamePath + "\\starter.exe", " -n " + PlayerNickName + " -h " + userIP + " -p " + userPort + " -g " + 1.ToString());
+                            System.Diagnostics.Process.Start(_gameSettingsModel.GamePath + "\\starter.exe", " -n " + PlayerNickName + " -h " + userIP + " -p " + userPort + " -g 1");
                             Logger.WriteLog($"Игра запущена:{gameType}", "gta_rmr_start");
                         }
                         catch
@@ -1088,7 +1088,7 @@ namespace launcher.MVVM.ViewModel
                                 break;
                             }
                             Registry.SetValue(@"HKEY_CURRENT_USER\Software\SAMP", "gta_sa_exe", _gameSettingsModel.GamePath + "\\starter.exe");
-                            System.Diagnostics.Process.Start(_gameSettingsModel.GamePath + "\\starter.exe", " -n " + PlayerNickName + " -h " + userIP + " -p " + userPort + " -g " + 2.ToString());
+                            System.Diagnostics.Process.Start(_gameSettingsModel.GamePath + "\\starter.exe", " -n " + PlayerNickName + " -h " + userIP + " -p " + userPort + " -g 2");
                             Logger.WriteLog($"Игра запущена:{gameType}", "gta_az_start");
                         }
 

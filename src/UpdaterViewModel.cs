@@ -39,12 +39,12 @@ namespace launcher.MVVM.ViewModel
                 else
                 {
                     showError(ErrorCodes.E_LAUNCHER_SETTINGS);
-                    (Application.Current as App).Shutdown();
+                    Application.Current.Shutdown();
                 }
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -138,7 +138,7 @@ namespace launcher.MVVM.ViewModel
             if (e.Error != null || e.Cancelled)
             {
                 showError(ErrorCodes.E_LAUNCHER_API);
-                (Application.Current as App).Shutdown();
+                Application.Current.Shutdown();
                 return;
             }
             File.Move(System.Windows.Application.ResourceAssembly.Location, AppDomain.CurrentDomain.BaseDirectory + "/launcher.exe.old");
@@ -151,7 +151,7 @@ namespace launcher.MVVM.ViewModel
                 showError("#13 (move exe)");
                 Logger.WriteLog("Ошибка при обновлении, код #13", "update_error");
                 File.Move(AppDomain.CurrentDomain.BaseDirectory + "/launcher.exe.old", System.Windows.Application.ResourceAssembly.Location);
-                (Application.Current as App).Shutdown();
+                Application.Current.Shutdown();
                 return;
             }
             gameSettingsModel.LauncherVersion = launcherModel.launcher_version;
@@ -167,7 +167,7 @@ namespace launcher.MVVM.ViewModel
                 Logger.WriteLog("Ошибка запуска файла, код #12", "app_start");
             }
             
-            (Application.Current as App).Shutdown();
+            Application.Current.Shutdown();
         }
 
         private void showError(string error_code)
