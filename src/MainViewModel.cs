@@ -626,7 +626,7 @@ namespace launcher.MVVM.ViewModel
                             File.Delete(_gameSettingsModel.GamePath + "/game.zip");
                             _gameSettingsModel.IsGameDownloaded = true;
                             GameSettingsModel.saveGameSettings(_gameSettingsModel);
-                            if (_launcherModel.launcher_game == 3 || _launcherModel.launcher_game == 4)
+                            if (_launcherModel.launcher_game == (int)E_GameType.eGTARmr || _launcherModel.launcher_game == (int)E_GameType.eGTAAz)
                             {
                                 Logger.WriteLog("Проверка типа игры(rmr||az)", "game_type_checking");
                                 AppStatus = E_ApplicationStatus.eGameReadyToPlay;
@@ -689,7 +689,7 @@ namespace launcher.MVVM.ViewModel
                     GameSettingsModel.saveGameSettings(_gameSettingsModel);
 
                     //bypass
-                    if (_launcherModel.launcher_game == 3 || _launcherModel.launcher_game == 4)
+                    if (_launcherModel.launcher_game == (int)E_GameType.eGTARmr || _launcherModel.launcher_game == (int)E_GameType.eGTAAz)
                     {
                         Logger.WriteLog("Проверка типа игры(rmr||az)", "game_type_checking");
                         if (isFileExists(_gameSettingsModel.GamePath, "starter.exe") == false || isFileExists(_gameSettingsModel.GamePath, "mz_samp.dll") == false)
@@ -1169,7 +1169,7 @@ namespace launcher.MVVM.ViewModel
                             File.Delete(_gameSettingsModel.GamePath + "/game.zip");
                             _gameSettingsModel.IsGameDownloaded = true;
                             GameSettingsModel.saveGameSettings(_gameSettingsModel);
-                            if (_launcherModel.launcher_game == 3 || _launcherModel.launcher_game == 4)
+                            if (_launcherModel.launcher_game == (int)E_GameType.eGTARmr || _launcherModel.launcher_game == (int)E_GameType.eGTAAz)
                             {
                                 Logger.WriteLog("Проверка типа игры(rmr||az)", "game_type_checking");
                                 AppStatus = E_ApplicationStatus.eGameReadyToPlay;

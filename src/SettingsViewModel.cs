@@ -52,7 +52,7 @@ namespace launcher.MVVM.ViewModel
             GameVersionText = LauncherModel.LauncherModelSelf.launcher_gameversion;
             IsGamePathEmpty = SelectedPath != "" || _launcherModel.launcher_game_protect?false : true;
             FixButtonVisibility = _launcherModel.launcher_game_protect?Visibility.Visible:Visibility.Collapsed;
-            if (LauncherModel.LauncherModelSelf.launcher_game == 3)
+            if (LauncherModel.LauncherModelSelf.launcher_game == (int)Core.Enums.E_GameType.eGTARmr)
                 IsENBVisible = Visibility.Visible;
 
             if (SelectedPath != "" && !Directory.Exists(SelectedPath + "/shaders/"))
