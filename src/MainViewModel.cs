@@ -588,10 +588,7 @@ namespace launcher.MVVM.ViewModel
                     if (_launcherModel.launcher_game_protect == true)
                     {
                         AppStatus = E_ApplicationStatus.eGameHashChecking;
-                        string result = "";
-                        await Task.Run(async () => {
-                            result = newValidator.CheckModificatedFiles(fah);
-                        });
+                        string result = await Task.Run(() => newValidator.CheckModificatedFiles(fah));
                         AppStatus = E_ApplicationStatus.eGameDownloading;
                         await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath, result.Split('\n'));
                     }
@@ -1132,11 +1129,7 @@ namespace launcher.MVVM.ViewModel
             FilesValidator newValidator = new FilesValidator();
             Dictionary<string, string> fah = newValidator.GetFilesDictionary(_launcherModel.launcher_game_hashurl);
 
-            string result = "";
-            await Task.Run(async () =>
-            {
-                result = newValidator.CheckModificatedFiles(fah);
-            });
+            string result = await Task.Run(() => newValidator.CheckModificatedFiles(fah));
             if (result != null)
             {
                 AppStatus = E_ApplicationStatus.eGameHashError;
