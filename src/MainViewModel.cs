@@ -496,10 +496,10 @@ namespace launcher.MVVM.ViewModel
                 });
                 SettingsButtonCommand = new RelayCommand((o) =>
                 {
-                    SettingsWindowView c = new SettingsWindowView();
-                    c.Owner = MainWindow.Instance;
+                    SettingsWindowView settingsWindow = new SettingsWindowView();
+                    settingsWindow.Owner = MainWindow.Instance;
                     addEffect(MainWindow.Instance);
-                    c.ShowDialog();
+                    settingsWindow.ShowDialog();
                     clearEffect(MainWindow.Instance);
                     if (AppStatus != E_ApplicationStatus.eGameDownloading && AppStatus != E_ApplicationStatus.eGameHashChecking
                         && AppStatus != E_ApplicationStatus.eGameUnzipping && AppStatus != E_ApplicationStatus.eByPassUnzipping)
@@ -583,12 +583,12 @@ namespace launcher.MVVM.ViewModel
             {
                 if (_launcherModel.launcher_download_type == 0)
                 {
-                    FilesValidator newValidator = new FilesValidator();
-                    Dictionary<string, string> fah = newValidator.GetFilesDictionary(_launcherModel.launcher_game_hashurl);
+                    FilesValidator validator = new FilesValidator();
+                    Dictionary<string, string> filesHashes = validator.GetFilesDictionary(_launcherModel.launcher_game_hashurl);
                     if (_launcherModel.launcher_game_protect == true)
                     {
                         AppStatus = E_ApplicationStatus.eGameHashChecking;
-                        string result = await Task.Run(() => newValidator.CheckModificatedFiles(fah));
+                        string result = await Task.Run(() => validator.CheckModificatedFiles(filesHashes));
                         AppStatus = E_ApplicationStatus.eGameDownloading;
                         await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath, result.Split('\n'));
                     }
@@ -598,7 +598,7 @@ namespace launcher.MVVM.ViewModel
                     else
                     {
                         AppStatus = E_ApplicationStatus.eGameDownloading;
-                        await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath, fah);
+                        await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath, filesHashes);
                     }
                     DownloadingFileName = "Процесс окончен";
                     AppStatus = E_ApplicationStatus.eGameReadyToPlay;
@@ -861,10 +861,10 @@ namespace launcher.MVVM.ViewModel
         private void downloadBypassFiles()
         {
             Logger.WriteLog("Скачивание файла bypass.zip", "bypass_down");
-            WebClient MzClient = new WebClient();
-            MzClient.DownloadFileAsync(new Uri(_launcherModel.launcher_url_bypass), _gameSettingsModel.GamePath + "/bypass.zip");
-            MzClient.DownloadFileCompleted += Bypass_DownloadCompleted;
-            MzClient.DownloadProgressChanged += Bypass_ProgressChanged;
+            WebClient bypassClient = new WebClient();
+            bypassClient.DownloadFileAsync(new Uri(_launcherModel.launcher_url_bypass), _gameSettingsModel.GamePath + "/bypass.zip");
+            bypassClient.DownloadFileCompleted += Bypass_DownloadCompleted;
+            bypassClient.DownloadProgressChanged += Bypass_ProgressChanged;
         }
         private void Bypass_ProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
@@ -1126,20 +1126,20 @@ namespace launcher.MVVM.ViewModel
         {
             AppStatus = E_ApplicationStatus.eGameHashChecking;
 
-            FilesValidator newValidator = new FilesValidator();
-            Dictionary<string, string> fah = newValidator.GetFilesDictionary(_launcherModel.launcher_game_hashurl);
+            FilesValidator validator = new FilesValidator();
+            Dictionary<string, string> filesHashes = validator.GetFilesDictionary(_launcherModel.launcher_game_hashurl);
 
-            string result = await Task.Run(() => newValidator.CheckModificatedFiles(fah));
+            string result = await Task.Run(() => validator.CheckModificatedFiles(filesHashes));
             if (result != null)
             {
                 AppStatus = E_ApplicationStatus.eGameHashError;
-                DownloaderNew newDownloader = new DownloaderNew();
+                DownloaderNew downloader = new DownloaderNew();
 
-                newDownloader.ProgressChanged += D_ProgressChanged;
+                downloader.ProgressChanged += D_ProgressChanged;
                 if (_launcherModel.launcher_download_type == 0)
                 {
                     AppStatus = E_ApplicationStatus.eGameDownloading;
-                    await newDownloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath,
+                    await downloader.DownloadFilesAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath,
                     result.Split('\n'));
                     DownloadingFileName = "Процесс окончен";
                     AppStatus = E_ApplicationStatus.eGameReadyToPlay;
@@ -1150,7 +1150,7 @@ namespace launcher.MVVM.ViewModel
                 else
                 {
                     AppStatus = E_ApplicationStatus.eGameDownloading;
-                    await newDownloader.DownloadZipFileAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath);
+                    await downloader.DownloadZipFileAsync(_launcherModel.launcher_gameurl, _gameSettingsModel.GamePath);
                     AppStatus = E_ApplicationStatus.eGameUnzipping;
 
                     try

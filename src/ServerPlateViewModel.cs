@@ -36,11 +36,11 @@ namespace launcher.MVVM.ViewModel
             updateStats(ip, port);
             ChooseServerCommand = new RelayCommand(o =>
             {
-                int p = MainViewModel.Instance.ServerID;
+                int previousServerID = MainViewModel.Instance.ServerID;
                 MainViewModel.Instance.ServerID = ServerID;
                 MainViewModel.Instance.ServersList[MainViewModel.Instance.ServerID].ChoosedServerColor = "#ffffff";
-                if (p != MainViewModel.Instance.ServerID)
-                    MainViewModel.Instance.ServersList[p].ChoosedServerColor = "Transparent";
+                if (previousServerID != MainViewModel.Instance.ServerID)
+                    MainViewModel.Instance.ServersList[previousServerID].ChoosedServerColor = "Transparent";
                 model = GameSettingsModel.getGameSettings();
                 model.ServerID = ServerID;
                 GameSettingsModel.saveGameSettings(model);
@@ -62,10 +62,10 @@ namespace launcher.MVVM.ViewModel
                         {
                             var resp = await client.GetAsync(string.Format("{0}/api/get.php?ip={1}&port={2}", GameSettingsModel.getGameSettings().MonitorURL, ip, port));
 
-                            var resp2 = await resp.Content.ReadAsStringAsync();
-                            if (resp2.Contains("error"))
+                            var json = await resp.Content.ReadAsStringAsync();
+                            if (json.Contains("error"))
                                 throw new Exception("Error");
-                            MessageExample m = JsonConvert.DeserializeObject<MessageExample>(resp2);
+                            MessageExample m = JsonConvert.DeserializeObject<MessageExample>(json);
 
                             this.ServerName = numbersToString[this.ServerID];
                             this.ServerHostname = m.success.hostname;

@@ -72,10 +72,10 @@ namespace launcher.MVVM.ViewModel
         {
              try
             {
-                string ApiURL = gameSettingsModel.ApiURL + "/main/get/launcher/" + getLauncherID();
+                string url = gameSettingsModel.ApiURL + "/main/get/launcher/" + getLauncherID();
                 HttpClient client = new HttpClient();
-                 string resp2 = await (await client.PostAsync(new Uri(ApiURL), null)).Content.ReadAsStringAsync();
-                    launcherModel = JsonConvert.DeserializeObject<LauncherModel>(resp2);
+                 string json = await (await client.PostAsync(new Uri(url), null)).Content.ReadAsStringAsync();
+                    launcherModel = JsonConvert.DeserializeObject<LauncherModel>(json);
                     Logger.WriteLog("Информация с сервера получена", "api_info");
                     if(launcherModel.launcher_logo == null || launcherModel.launcher_logo == "" || launcherModel.launcher_logo == string.Empty)
                     {

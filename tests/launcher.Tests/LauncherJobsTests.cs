@@ -88,8 +88,8 @@ namespace launcher.Tests
             var progress = new List<launcher.Core.Events.DownloadProgressChangedEventArgs>();
             downloader.ProgressChanged += (s, e) => progress.Add(e);
 
-            Dictionary<string, string> fah = new FilesValidator().GetFilesDictionary(url + "/hashes.json");
-            await downloader.DownloadFilesAsync(url + "/game", game, fah);
+            Dictionary<string, string> filesHashes = new FilesValidator().GetFilesDictionary(url + "/hashes.json");
+            await downloader.DownloadFilesAsync(url + "/game", game, filesHashes);
 
             foreach (string file in gameFiles)
                 Assert.Equal(File.ReadAllBytes(served + "/game/" + file), File.ReadAllBytes(game + "/" + file));
@@ -106,17 +106,17 @@ namespace launcher.Tests
             publishGame();
             saveGamePath();
             var validator = new FilesValidator();
-            Dictionary<string, string> fah = validator.GetFilesDictionary(url + "/hashes.json");
-            await new DownloaderNew().DownloadFilesAsync(url + "/game", game, fah);
-            Assert.Null(validator.CheckModificatedFiles(fah));
+            Dictionary<string, string> filesHashes = validator.GetFilesDictionary(url + "/hashes.json");
+            await new DownloaderNew().DownloadFilesAsync(url + "/game", game, filesHashes);
+            Assert.Null(validator.CheckModificatedFiles(filesHashes));
 
             File.AppendAllText(game + "/gta_sa.exe", "cheat");
             File.Delete(game + "/models/gta3.img");
-            string result = validator.CheckModificatedFiles(fah);
+            string result = validator.CheckModificatedFiles(filesHashes);
             Assert.Equal(new[] { "gta_sa.exe", "models/gta3.img" }, result.Split('\n').OrderBy(f => f));
 
             await new DownloaderNew().DownloadFilesAsync(url + "/game", game, result.Split('\n'));
-            Assert.Null(validator.CheckModificatedFiles(fah));
+            Assert.Null(validator.CheckModificatedFiles(filesHashes));
         }
 
         [Fact]
